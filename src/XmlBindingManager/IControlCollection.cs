@@ -1,0 +1,11 @@
+namespace XmlBindingManager
+{
+	public interface IControlCollection
+	{
+		int Count{get;}
+		bool IsSynchronized{get;}
+		object SyncRoot{get;}
+		void CopyTo(System.Windows.Forms.Control[] array, int arrayIndex);
+		IControlEnumerator GetEnumerator();
+	}
+} 

@@ -1,0 +1,9 @@
+namespace XmlBindingManager
+{
+	public interface IControlEnumerator
+	{
+		System.Windows.Forms.Control Current{get;}
+		bool MoveNext();
+		void Reset();
+	}
+}

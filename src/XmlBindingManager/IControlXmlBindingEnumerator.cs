@@ -1,0 +1,12 @@
+namespace XmlBindingManager
+{
+	public interface IControlXmlBindingEnumerator
+	{
+		ControlXmlBindingEntry Current{get;}
+		ControlXmlBindingEntry Entry{get;}
+		System.Windows.Forms.Control Key{get;}
+		XmlBinding Value{get;}
+		bool MoveNext();
+		void Reset();
+	}
+} 

@@ -1,0 +1,11 @@
+namespace XmlBindingManager
+{
+	public interface ITagSettingCollection
+	{
+		int Count{get;}
+		bool IsSynchronized{get;}
+		object SyncRoot{get;}
+		void CopyTo(TagSetting[] array, int arrayIndex);
+		ITagSettingEnumerator GetEnumerator();
+	}
+} 

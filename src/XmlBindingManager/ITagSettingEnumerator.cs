@@ -1,0 +1,9 @@
+namespace XmlBindingManager
+{
+	public interface ITagSettingEnumerator
+	{
+		TagSetting Current{get;}
+		bool MoveNext();
+		void Reset();
+	}
+}

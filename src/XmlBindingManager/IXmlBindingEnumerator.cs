@@ -1,0 +1,9 @@
+namespace XmlBindingManager
+{
+	public interface IXmlBindingEnumerator
+	{
+		XmlBinding Current{get;}
+		bool MoveNext();
+		void Reset();
+	}
+}
