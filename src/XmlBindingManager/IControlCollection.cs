@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IControlCollection
+	public interface IControlCollection : System.Collections.ICollection
 	{
 		int Count{get;}
 		bool IsSynchronized{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IControlEnumerator
+	public interface IControlEnumerator : System.Collections.IEnumerator
 	{
 		System.Windows.Forms.Control Current{get;}
 		bool MoveNext();

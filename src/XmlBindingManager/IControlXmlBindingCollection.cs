@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IControlXmlBindingCollection
+	public interface IControlXmlBindingCollection : System.Collections.ICollection
 	{
 		int Count{get;}
 		bool IsSynchronized{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IControlXmlBindingDictionary : IControlXmlBindingCollection
+	public interface IControlXmlBindingDictionary : IControlXmlBindingCollection, System.Collections.IDictionary
 	{
 		bool IsFixedSize{get;}
 		bool IsReadOnly{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IControlXmlBindingEnumerator
+	public interface IControlXmlBindingEnumerator : System.Collections.IDictionaryEnumerator
 	{
 		ControlXmlBindingEntry Current{get;}
 		ControlXmlBindingEntry Entry{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface ITagSettingCollection
+	public interface ITagSettingCollection : System.Collections.ICollection
 	{
 		int Count{get;}
 		bool IsSynchronized{get;}

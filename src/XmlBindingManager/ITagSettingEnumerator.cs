@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface ITagSettingEnumerator
+	public interface ITagSettingEnumerator : System.Collections.IEnumerator
 	{
 		TagSetting Current{get;}
 		bool MoveNext();

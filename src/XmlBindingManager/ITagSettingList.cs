@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface ITagSettingList : ITagSettingCollection
+	public interface ITagSettingList : ITagSettingCollection, System.Collections.IList
 	{
 		bool IsFixedSize{get;}
 		bool IsReadOnly{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IXmlBindingCollection
+	public interface IXmlBindingCollection : System.Collections.ICollection
 	{
 		int Count{get;}
 		bool IsSynchronized{get;}

@@ -1,6 +1,6 @@
 namespace XmlBindingManager
 {
-	public interface IXmlBindingEnumerator
+	public interface IXmlBindingEnumerator : System.Collections.IEnumerator
 	{
 		XmlBinding Current{get;}
 		bool MoveNext();
