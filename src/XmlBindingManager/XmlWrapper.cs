@@ -248,21 +248,7 @@ namespace XmlBindingManager
 		}
 		private string buildXPathForProperty(XmlNode node, XmlAttribute attribute)
 		{
-			string xpath = getXPathPath(node);
-			string mappingValue = getMappingValue(node);
-			if(mappingValue == null)
-			{
-				xpath += "/@" + attribute.Name;
-			}
-			else
-			{
-				TagSetting setting = _keyMapping[node.Name] as TagSetting;
-				XmlAttribute keyAttr = node.SelectSingleNode("@" + setting.KeyAttribute) as XmlAttribute;
-				if(keyAttr == null)
-					keyAttr = node.Attributes[0];
-				xpath += string.Format("[@{0}=\"{1}\"]/@{2}", keyAttr.LocalName, mappingValue, attribute.Name);
-			}
-			return xpath;
+			return getXPathPath(node) + "/@" + attribute.Name;
 		}
 		private string getXPathPath(XmlNode node)
 		{
@@ -270,6 +256,10 @@ namespace XmlBindingManager
 			XmlNode xNode = node;
 			while(xNode.NodeType != XmlNodeType.Document)
 			{
+				// a repeated tag is addressed by its key
+				XmlAttribute keyAttr = getKeyAttribute(xNode);
+				if(keyAttr != null)
+					xpath.Insert(0, string.Format("[@{0}=\"{1}\"]", keyAttr.LocalName, keyAttr.Value));
 				xpath.Insert(0, "/" + xNode.LocalName);
 				xNode = xNode.ParentNode;
 			}
@@ -285,17 +275,21 @@ namespace XmlBindingManager
 		}
 		private string getMappingValue(XmlNode node)
 		{
+			XmlAttribute keyAttr = getKeyAttribute(node);
+			return keyAttr == null ? null : keyAttr.Value;
+		}
+		private XmlAttribute getKeyAttribute(XmlNode node)
+		{
 			// is this node part of our mapping scheme?
-			string mappingValue = null;
+			XmlAttribute keyAttr = null;
 			if(_keyMapping.ContainsKey(node.Name))
 			{
 				string keyAttrSelect = "@" + (_keyMapping[node.Name] as TagSetting).KeyAttribute;
-				XmlAttribute keyAttr = node.SelectSingleNode(keyAttrSelect) as XmlAttribute;
+				keyAttr = node.SelectSingleNode(keyAttrSelect) as XmlAttribute;
 				if(keyAttr == null)
 					keyAttr = node.Attributes[0];
-				mappingValue = keyAttr.Value;
 			}
-			return mappingValue;
+			return keyAttr;
 		}	
 		private string getClsCompliantName(string name)
 		{
