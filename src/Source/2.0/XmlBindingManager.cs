@@ -660,7 +660,12 @@ namespace XmlBindingManager
 
         public void CopyTo(ControlXmlBindingEntry[] array, int arrayIndex)
         {
-            _innerHash.CopyTo(array, arrayIndex);
+            CheckTargetArray(array, arrayIndex);
+
+            foreach (ControlXmlBindingEntry entry in this)
+            {
+                array[arrayIndex++] = entry;
+            }
         }
 
 
