@@ -958,14 +958,18 @@ namespace XmlBindingManager
             if (_xmlDoc == null)
                 throw new InvalidOperationException("XmlBindingManager not initialized");
             
-            this.Parent.BindingContext[_wrapper.BoundObject].EndCurrentEdit();
+            // write the controls' values, the focused one's included, into the xml object
+            foreach (XmlBinding binding in _bindingCollection.Values)
+                binding.Control.DataBindings[binding.BoundProperty].WriteValue();
             _xmlDoc.Save(filename);
         }
         
 
         public void Cancel()
         {
-            this.Parent.BindingContext[_wrapper.BoundObject].CancelCurrentEdit();
+            // read the xml object's values back into the controls
+            foreach (XmlBinding binding in _bindingCollection.Values)
+                binding.Control.DataBindings[binding.BoundProperty].ReadValue();
 
         }
 
