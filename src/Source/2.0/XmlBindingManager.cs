@@ -764,6 +764,7 @@ namespace XmlBindingManager
     #region XmlBindingManager
     [ProvideProperty("XmlDataBinding", typeof(System.Windows.Forms.Control))]
     [ToolboxBitmap(typeof(XmlBindingManager), "xml.bmp")]
+    [Designer(typeof(XmlBindingManagerDesigner))]
     public class XmlBindingManager : System.ComponentModel.Component, IExtenderProvider, ISupportInitialize
     {
         private string _filename;
@@ -1040,6 +1041,38 @@ namespace XmlBindingManager
 
         private void FormBuilderClicked(object sender, EventArgs args)
         {
+            IDesignerHost host = (IDesignerHost)GetService(typeof(IDesignerHost));
+            _mgr.Initialize();
+            // the rows go below the controls that the form already has
+            int top = 12;
+            foreach (Control control in _mgr.Parent.Controls)
+                top = Math.Max(top, control.Bottom + 12);
+            AddRows(host, _mgr.XmlWrapper.BoundObject, ref top);
+        }
+
+        // a label and a bound text box for each string property of the xml object, row by row
+        private void AddRows(IDesignerHost host, object xmlObject, ref int top)
+        {
+            XmlWrapper wrapper = _mgr.XmlWrapper;
+            foreach (string property in wrapper.GetProperties(xmlObject))
+            {
+                object value = wrapper.GetPropertyValue(xmlObject, property);
+                if (!(value is string))
+                {
+                    AddRows(host, value, ref top);
+                    continue;
+                }
+                string path = _mgr.GetXmlPropertyName(xmlObject) + "." + property;
+                Label label = (Label)host.CreateComponent(typeof(Label));
+                label.Text = path;
+                label.SetBounds(12, top + 3, 150, 20);
+                TextBox textBox = (TextBox)host.CreateComponent(typeof(TextBox));
+                textBox.SetBounds(170, top, 200, 20);
+                _mgr.Parent.Controls.Add(label);
+                _mgr.Parent.Controls.Add(textBox);
+                _mgr.SetXmlDataBinding(textBox, new XmlBinding("Text", path));
+                top += 26;
+            }
         }
     }
     #endregion
