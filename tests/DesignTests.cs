@@ -17,7 +17,7 @@ namespace XmlBindingManager.Tests
 
         public DesignTests()
         {
-            File.WriteAllText(_file, "<configuration><database server=\"localhost\" port=\"5432\" /><user>guest</user></configuration>");
+            File.WriteAllText(_file, "<configuration><database server=\"localhost\" port=\"5432\" /><user>guest</user><note><seen />read me</note></configuration>");
         }
 
         public void Dispose()
@@ -57,7 +57,7 @@ namespace XmlBindingManager.Tests
             new XmlBindingManager(container).Filename = _file;
             var grid = new PropertyGridPart { Container = container, Pick = view => view.Nodes[0].Nodes[0] };
             object picked = new XmlPropertyEditor().EditValue(grid, grid, null);
-            Assert.Equal(new[] { "Database", "User" }, grid.Shown.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(new[] { "Database", "User", "Note" }, grid.Shown.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal("Database.Server", picked);
             Assert.True(grid.Closed);
         }
@@ -80,7 +80,7 @@ namespace XmlBindingManager.Tests
             host.GetDesigner(manager).Verbs.Cast<DesignerVerb>().Single(v => v.Text == "Build form").Invoke();
 
             var boxes = ((Form)host.RootComponent).Controls.OfType<TextBox>().ToList();
-            Assert.Equal(new[] { "Database.Server", "Database.Port", "User.Text" }, boxes.Select(b => manager.GetXmlDataBinding(b).XmlProperty));
+            Assert.Equal(new[] { "Database.Server", "Database.Port", "User.Text", "Note.Text" }, boxes.Select(b => manager.GetXmlDataBinding(b).XmlProperty));
             Assert.All(boxes, b => Assert.Same(host.Container, b.Site.Container));
         }
 

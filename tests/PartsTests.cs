@@ -23,7 +23,7 @@ namespace XmlBindingManager.Tests
         [Fact]
         public void XmlWrapperReadsAndWritesThroughItsObject()
         {
-            var wrapper = Wrap("<c><db server=\"h\" /><s><add key=\"t\" value=\"1\" /></s></c>");
+            var wrapper = Wrap("<c><db server=\"h\" /><n><b />x</n><s><add key=\"t\" value=\"1\" /></s></c>");
             Assert.Equal("h", wrapper.GetValue("/c/db/@server"));
             Assert.Equal("", wrapper.GetValue("/c/db/@none"));
 

@@ -36,8 +36,9 @@ namespace XmlBindingManager
 			{
 				TreeNode node = nodes.Add(info.Name);
 				node.Tag = info.PropertyType;
-				if(info.PropertyType != typeof(string))
-					addProperties(node.Nodes, info.GetValue(obj, null));
+				object value = info.PropertyType == typeof(string) ? null : info.GetValue(obj, null);
+				if(value != null)
+					addProperties(node.Nodes, value);
 			}
 		}
 		protected override void OnAfterSelect(TreeViewEventArgs e)

@@ -182,6 +182,8 @@ namespace XmlBindingManager
 				if(info.PropertyType == typeof(string))
 					continue;
 				object thisObject = info.GetValue(obj, null);
+				if(thisObject == null)
+					continue;
 				object retObject = findObject(thisObject, objectName);
 				if(retObject != null)
 					return retObject;

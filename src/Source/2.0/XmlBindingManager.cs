@@ -1059,7 +1059,8 @@ namespace XmlBindingManager
                 object value = wrapper.GetPropertyValue(xmlObject, property);
                 if (!(value is string))
                 {
-                    AddRows(host, value, ref top);
+                    if (value != null)
+                        AddRows(host, value, ref top);
                     continue;
                 }
                 string path = _mgr.GetXmlPropertyName(xmlObject) + "." + property;
