@@ -95,7 +95,7 @@ namespace XmlBindingManager
 		{
 			string typeName = getTypeName(root, "");
 			TypeBuilder typeBuilder = _moduleBuilder.DefineType(typeName, TypeAttributes.Public);
-			FieldBuilder mgrField = typeBuilder.DefineField("_bindingManager", GetType(), FieldAttributes.Private);
+			FieldBuilder wrapperField = typeBuilder.DefineField("_wrapper", GetType(), FieldAttributes.Private);
 			
 			ConstructorBuilder constructorBuilder = typeBuilder.DefineConstructor(
 				MethodAttributes.Public,
@@ -104,7 +104,7 @@ namespace XmlBindingManager
 			ILGenerator ilCtor = constructorBuilder.GetILGenerator();
 			ilCtor.Emit(OpCodes.Ldarg_0);
 			ilCtor.Emit(OpCodes.Ldarg_1);
-			ilCtor.Emit(OpCodes.Stfld, mgrField);
+			ilCtor.Emit(OpCodes.Stfld, wrapperField);
 
 			ArrayList childFields = parse(root, typeBuilder);
 			initializeFields(childFields, ilCtor);
@@ -129,7 +129,7 @@ namespace XmlBindingManager
 						+ "already exists. You have probably messed up the TagSettingList!");
 				TypeBuilder typeBuilder = _moduleBuilder.DefineType(typeName, TypeAttributes.Public);
 
-				FieldBuilder managerField = typeBuilder.DefineField("_bindingManager", GetType(), FieldAttributes.Private);
+				FieldBuilder wrapperField = typeBuilder.DefineField("_wrapper", GetType(), FieldAttributes.Private);
 				ConstructorBuilder ctorBuilder = typeBuilder.DefineConstructor(
 					MethodAttributes.Public,
 					CallingConventions.Standard,
@@ -138,19 +138,19 @@ namespace XmlBindingManager
 				ILGenerator ilCtor = ctorBuilder.GetILGenerator();
 				ilCtor.Emit(OpCodes.Ldarg_0);
 				ilCtor.Emit(OpCodes.Ldarg_1);
-				ilCtor.Emit(OpCodes.Stfld, managerField);
+				ilCtor.Emit(OpCodes.Stfld, wrapperField);
 
 				foreach(XmlAttribute attr in childNode.Attributes)
 				{
 					string xpath = buildXPathForProperty(childNode, attr);
 					string propertyName = getClsCompliantName(attr.Name);
-					buildProperty(typeBuilder, propertyName, managerField, xpath);
+					buildProperty(typeBuilder, propertyName, wrapperField, xpath);
 				}
 				if(childNode.HasChildNodes)
 				{
 					ArrayList childFields = parse(childNode, typeBuilder);
 					if(childFields == null) // we have a text node
-						buildProperty(typeBuilder, "Text", managerField, getXPathPath(childNode));
+						buildProperty(typeBuilder, "Text", wrapperField, getXPathPath(childNode));
 					else
 						initializeFields(childFields, ilCtor);
 				}
@@ -212,7 +212,7 @@ namespace XmlBindingManager
 			prop.SetSetMethod(setMethod);
 			return field;
 		}
-		private void buildProperty(TypeBuilder typeBuilder, string propertyName, FieldBuilder mgrField, string xpath)
+		private void buildProperty(TypeBuilder typeBuilder, string propertyName, FieldBuilder wrapperField, string xpath)
 		{
 			// create a new property
 			PropertyBuilder propertyBuilder = typeBuilder.DefineProperty(
@@ -233,14 +233,14 @@ namespace XmlBindingManager
 			
 			ILGenerator ilGetIL = getMethod.GetILGenerator();
 			ilGetIL.Emit(OpCodes.Ldarg_0);
-			ilGetIL.Emit(OpCodes.Ldfld, mgrField);
+			ilGetIL.Emit(OpCodes.Ldfld, wrapperField);
 			ilGetIL.Emit(OpCodes.Ldstr, xpath);
 			ilGetIL.Emit(OpCodes.Call, _getCall);
 			ilGetIL.Emit(OpCodes.Ret);
 				
 			ILGenerator ilSetIL = setMethod.GetILGenerator();
 			ilSetIL.Emit(OpCodes.Ldarg_0);
-			ilSetIL.Emit(OpCodes.Ldfld, mgrField);
+			ilSetIL.Emit(OpCodes.Ldfld, wrapperField);
 			ilSetIL.Emit(OpCodes.Ldstr, xpath);
 			ilSetIL.Emit(OpCodes.Ldarg_1); 
 			ilSetIL.Emit(OpCodes.Call, _setCall);
