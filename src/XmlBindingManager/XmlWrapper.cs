@@ -265,15 +265,13 @@ namespace XmlBindingManager
 				xpath.Insert(0, "/" + xNode.LocalName);
 				xNode = xNode.ParentNode;
 			}
-			string s = xpath.ToString();
-			return s;
+			return xpath.ToString();
 		}
 		private string getTypeName(XmlNode node, string ns)
 		{
 			string mappingValue = getMappingValue(node);
 			string name = mappingValue == null ? node.Name : mappingValue;
-			string typeName = string.Format("{0}.{1}", ns, getClsCompliantName(name)).Trim(".".ToCharArray());
-			return typeName;
+			return string.Format("{0}.{1}", ns, getClsCompliantName(name)).Trim(".".ToCharArray());
 		}
 		private string getMappingValue(XmlNode node)
 		{
